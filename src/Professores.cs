@@ -2,6 +2,7 @@ using InovarMais.Core;
 using InovarMais.Core.Shared;
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 
 namespace selneLor
