@@ -153,9 +153,9 @@ namespace selneLor
 
                 object[] items = dr.ItemArray;
 
-                // Always drops one more column than ind. With ind 0 and 10 columns, indexes 0 to 8
+                // ind drops that many trailing columns. With ind 0 and 10 columns, indexes 0 to 9
                 // are written.
-                for (int i = 0; i < items.Length - (1 + ind); i++)
+                for (int i = 0; i < items.Length - ind; i++)
                 {
                     if (items[i].GetType().Name == "DateTime")
                     {
