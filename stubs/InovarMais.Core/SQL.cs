@@ -97,8 +97,8 @@ namespace InovarMais.Core
         /// </summary>
         static string Traduz(string sql)
         {
-            Match top = Regex.Match(sql, @"\bselect\s+top\s+(\d+)\s", RegexOptions.IgnoreCase);
-            while (top.Success)
+            Match top;
+            while ((top = Regex.Match(sql, @"\bselect\s+top\s+(\d+)\s", RegexOptions.IgnoreCase)).Success)
             {
                 int inicio = top.Index + top.Length, fim = inicio, nivel = 0;
                 bool literal = false;
@@ -111,7 +111,6 @@ namespace InovarMais.Core
                 }
 
                 sql = sql.Substring(0, top.Index) + "select " + sql.Substring(inicio, fim - inicio) + " limit " + top.Groups[1].Value + sql.Substring(fim);
-                top = Regex.Match(sql, @"\bselect\s+top\s+(\d+)\s", RegexOptions.IgnoreCase);
             }
 
             // As partes pares estão fora dos literais, as ímpares são os literais.
