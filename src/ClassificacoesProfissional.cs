@@ -52,8 +52,9 @@ namespace selneLor
 
             // GRP keeps one enrolment line per student and subject, the lowest PK_LinhaMatricula
             // with a positive grade in the year, so repeated enrolments do not produce duplicate
-            // grades. The grade date is the latest module date of that line. Every row is written
-            // as a pass.
+            // grades. The grade date is the latest module date of that line. PT keeps the lowest
+            // teacher key per shift, so a shift with several teachers still gives one grade. Every
+            // row is written as a pass.
             return string.Format(@"
 select   
     distinct 'NF_' + cast(lM.PK_LinhaMatricula as varchar) 'ERPPK_AVALIACAO',  
@@ -84,7 +85,7 @@ from {0}M_Matricula M
     join {0}C_DistribuicaoCurricular DC on OC.FK_DistribuicaoCurricular = PK_DistribuicaoCurricular 
     join {0}C_MatrizCurricular MC on MC.PK_MatrizCurricular = DC.FK_MatrizCurricular  
     join {0}C_Disciplina D on D.PK_Disciplina = MC.FK_Disciplina  
-    left join {0}M_ProfessorTurno PT on PT.FK_OfertaTurno = OT.PK_OfertaTurno
+    left join (select FK_OfertaTurno, min(FK_Professor) FK_Professor from {0}M_ProfessorTurno group by FK_OfertaTurno) PT on PT.FK_OfertaTurno = OT.PK_OfertaTurno
     join (
         select FK_Disciplina, fk_aluno, min(PK_LinhaMatricula) pk_linhamatricula
         from {0}M_Matricula M  

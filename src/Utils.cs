@@ -96,8 +96,7 @@ namespace selneLor
         /// <returns></returns>
         public static string CriaCSV(System.Data.DataTable dt, int ind = 0)
         {
-            // Every value is quoted and trimmed, but embedded quotes are not escaped, so a value
-            // containing a double quote breaks the line.
+            // Every value is quoted and trimmed, and an embedded quote is doubled.
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
 
             // Returns the empty string for no rows, so callers cannot tell an empty table from a
@@ -122,7 +121,7 @@ namespace selneLor
                     }
                     else
                     {
-                        arr.Add("\"" + items[i].ToString().Trim() + "\"");
+                        arr.Add("\"" + items[i].ToString().Trim().Replace("\"", "\"\"") + "\"");
                     }
                 }
 
@@ -163,7 +162,7 @@ namespace selneLor
                     }
                     else
                     {
-                        arr.Add("\"" + items[i].ToString().Trim() + "\"");
+                        arr.Add("\"" + items[i].ToString().Trim().Replace("\"", "\"\"") + "\"");
                     }
                 }
 
@@ -194,41 +193,27 @@ namespace selneLor
 
         public static string GetCSV(InovarMais.Core.Shared.BdItem bd, string _sql)
         {
-            // Any query failure is turned into an empty export.
-            try
-            {
-                System.Data.DataTable dt = SQL.Q(bd, _sql);
+            // A query failure reaches the caller, so it is not written as an empty export.
+            System.Data.DataTable dt = SQL.Q(bd, _sql);
 
-                if (dt.Rows.Count == 0)
-                {
-                    return "";
-                }
-
-                return CriaCSV(dt);
-            }
-            catch
+            if (dt.Rows.Count == 0)
             {
                 return "";
             }
+
+            return CriaCSV(dt);
         }
 
         public static List<string> GetCSV2(InovarMais.Core.Shared.BdItem bd, string _sql)
         {
-            try
-            {
-                System.Data.DataTable dt = SQL.Q(bd, _sql);
+            System.Data.DataTable dt = SQL.Q(bd, _sql);
 
-                if (dt.Rows.Count == 0)
-                {
-                    return null;
-                }
-
-                return CriaCVS2(dt);
-            }
-            catch
+            if (dt.Rows.Count == 0)
             {
                 return null;
             }
+
+            return CriaCVS2(dt);
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace selneLor.Tests
                 new { FK_LinhaMatricula = 11, DataNota = new DateTime(2026, 5, 20) },
                 new { FK_LinhaMatricula = 12, DataNota = new DateTime(2026, 6, 1) });
             Insere(bd, "M_OfertaTurno", new { PK_OfertaTurno = 1, FK_OfertaCurricular = 1 });
-            Insere(bd, "M_ProfessorTurno", new { FK_OfertaTurno = 1, FK_Professor = 5 });
+            Insere(bd, "M_ProfessorTurno", new { FK_OfertaTurno = 1, FK_Professor = 6 }, new { FK_OfertaTurno = 1, FK_Professor = 5 });
             Insere(bd, "M_OfertaCurricular", new { PK_OfertaCurricular = 1, FK_DistribuicaoCurricular = 1, FK_Turma = 1 });
             Insere(bd, "C_DistribuicaoCurricular", new { PK_DistribuicaoCurricular = 1, FK_MatrizCurricular = 1 });
             Insere(bd, "C_MatrizCurricular", new { PK_MatrizCurricular = 1, FK_Disciplina = 7 });

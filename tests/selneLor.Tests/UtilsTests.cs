@@ -40,7 +40,7 @@ namespace selneLor.Tests
         }
 
         [Fact]
-        public void CriaCSV_E_CriaCVS2_DeixamDeForaAsUltimasColunasPedidas()
+        public void CriaCSV_E_CriaCVS2_DeixamDeForaAsUltimasColunasPedidasEDobramAsAspas()
         {
             Func<DataTable> tabela = () =>
             {
@@ -49,12 +49,12 @@ namespace selneLor.Tests
                 dt.Columns.Add("Data", typeof(DateTime));
                 dt.Columns.Add("Nulo", typeof(string));
                 dt.Columns.Add("Chave", typeof(int));
-                dt.Rows.Add(" Ana ", new DateTime(2025, 3, 5, 10, 30, 0), DBNull.Value, 7);
+                dt.Rows.Add(" Ana \"Bela\" ", new DateTime(2025, 3, 5, 10, 30, 0), DBNull.Value, 7);
                 return dt;
             };
 
-            Assert.Equal("\"Ana\",\"2025-03-05\",\"\"" + Environment.NewLine, Utils.CriaCSV(tabela(), 1));
-            Assert.Equal(new[] { "\"Ana\",\"2025-03-05\",\"\",\"7\"" }, Utils.CriaCVS2(tabela()));
+            Assert.Equal("\"Ana \"\"Bela\"\"\",\"2025-03-05\",\"\"" + Environment.NewLine, Utils.CriaCSV(tabela(), 1));
+            Assert.Equal(new[] { "\"Ana \"\"Bela\"\"\",\"2025-03-05\",\"\",\"7\"" }, Utils.CriaCVS2(tabela()));
         }
     }
 }
