@@ -226,7 +226,7 @@ namespace selneLor
 
             // Produces yyyyMMddHHmmss from local time, for example 2024, 3, 5, 9, 7, 2 giving
             // "20240305090702".
-            return dt.Year + xx(dt.Month) + xx(dt.Day) + xx(dt.Hour) + xx(dt.Minute) + xx(dt.Second);
+            return dt.Year + DoisDigitos(dt.Month) + DoisDigitos(dt.Day) + DoisDigitos(dt.Hour) + DoisDigitos(dt.Minute) + DoisDigitos(dt.Second);
         }
 
         /// <summary>
@@ -267,7 +267,7 @@ namespace selneLor
         /// </summary>
         /// <param name="num"></param>
         /// <returns></returns>
-        private static string xx(int num)
+        private static string DoisDigitos(int num)
         {
             // Pads to two digits, for example 7 becomes "07".
             if (num < 10) return "0" + num.ToString();
