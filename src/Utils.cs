@@ -321,9 +321,7 @@ namespace selneLor
             }
             else if (codSituacao == (int)ResultadoMatricula.NaoTransita | codSituacao == (int)ResultadoMatricula.NaoAprovado)
             {
-                // For an int-based enum, GetHashCode returns the underlying value, the same as an
-                // int cast.
-                situacao.Codigo = (ResultadoMatricula.NaoConcluiu.GetHashCode());
+                situacao.Codigo = (int)ResultadoMatricula.NaoConcluiu;
                 situacao.Descricao = GetEnumDescription(ResultadoMatricula.NaoConcluiu);
             }
             else
@@ -351,7 +349,7 @@ namespace selneLor
             }
             else if (codSituacao == (int)ResultadoMatricula.NaoTransita | codSituacao == (int)ResultadoMatricula.NaoAprovado)
             {
-                situacao.Codigo = (ResultadoMatricula.NaoTransita.GetHashCode());
+                situacao.Codigo = (int)ResultadoMatricula.NaoTransita;
                 situacao.Descricao = GetEnumDescription(ResultadoMatricula.NaoTransita);
             }
             else
