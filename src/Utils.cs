@@ -286,12 +286,12 @@ namespace selneLor
 
             // Transita and Aprovado are treated as the same outcome, and any other result passes
             // through with its own code and the title-cased text.
-            if (codSituacao == (int)ResultadoMatricula.Transita | codSituacao == (int)ResultadoMatricula.Aprovado)
+            if (codSituacao == (int)ResultadoMatricula.Transita || codSituacao == (int)ResultadoMatricula.Aprovado)
             {
                 situacao.Codigo = (int)ResultadoMatricula.Aprovado;
                 situacao.Descricao = GetEnumDescription(ResultadoMatricula.Aprovado);
             }
-            else if (codSituacao == (int)ResultadoMatricula.NaoTransita | codSituacao == (int)ResultadoMatricula.NaoAprovado)
+            else if (codSituacao == (int)ResultadoMatricula.NaoTransita || codSituacao == (int)ResultadoMatricula.NaoAprovado)
             {
                 situacao.Codigo = (int)ResultadoMatricula.NaoAprovado;
                 situacao.Descricao = GetEnumDescription(ResultadoMatricula.NaoAprovado);
@@ -314,12 +314,12 @@ namespace selneLor
 
             int codSituacao = (int)GetCodigoEnum<ResultadoMatricula>(situacaoMatricula);
 
-            if (codSituacao == (int)ResultadoMatricula.Transita | codSituacao == (int)ResultadoMatricula.Aprovado)
+            if (codSituacao == (int)ResultadoMatricula.Transita || codSituacao == (int)ResultadoMatricula.Aprovado)
             {
                 situacao.Codigo = (int)ResultadoMatricula.Concluiu;
                 situacao.Descricao = GetEnumDescription(ResultadoMatricula.Concluiu);
             }
-            else if (codSituacao == (int)ResultadoMatricula.NaoTransita | codSituacao == (int)ResultadoMatricula.NaoAprovado)
+            else if (codSituacao == (int)ResultadoMatricula.NaoTransita || codSituacao == (int)ResultadoMatricula.NaoAprovado)
             {
                 situacao.Codigo = (int)ResultadoMatricula.NaoConcluiu;
                 situacao.Descricao = GetEnumDescription(ResultadoMatricula.NaoConcluiu);
@@ -342,12 +342,12 @@ namespace selneLor
 
             int codSituacao = (int)GetCodigoEnum<ResultadoMatricula>(situacaoMatricula);
 
-            if (codSituacao == (int)ResultadoMatricula.Transita | codSituacao == (int)ResultadoMatricula.Aprovado)
+            if (codSituacao == (int)ResultadoMatricula.Transita || codSituacao == (int)ResultadoMatricula.Aprovado)
             {
                 situacao.Codigo = (int)ResultadoMatricula.Transita;
                 situacao.Descricao = GetEnumDescription(ResultadoMatricula.Transita);
             }
-            else if (codSituacao == (int)ResultadoMatricula.NaoTransita | codSituacao == (int)ResultadoMatricula.NaoAprovado)
+            else if (codSituacao == (int)ResultadoMatricula.NaoTransita || codSituacao == (int)ResultadoMatricula.NaoAprovado)
             {
                 situacao.Codigo = (int)ResultadoMatricula.NaoTransita;
                 situacao.Descricao = GetEnumDescription(ResultadoMatricula.NaoTransita);
