@@ -239,9 +239,7 @@ namespace selneLor
             // Title-casing with the current culture makes the match case-insensitive for single
             // words, as "transita" becomes "Transita". The result still has to equal an enum name
             // or description exactly.
-            TextInfo myTI = CultureInfo.CurrentCulture.TextInfo;
-
-            string situacaoMatriculaOrg = myTI.ToTitleCase(situacaoMatricula);
+            string situacaoMatriculaOrg = CultureInfo.CurrentCulture.TextInfo.ToTitleCase(situacaoMatricula);
             
             // EFA25 and the 2nd and 3rd cycles map pass/fail to Aprovado/NaoAprovado, EFA26 maps
             // them to Concluiu/NaoConcluiu, and every other level maps them to
